@@ -5,6 +5,7 @@ cd "$(dirname "$0")/.." || exit 1
 dotnet build -nologo -v q || exit 1
 exe=$PWD/bin/Debug/net48/InstallerHelper.exe
 tmp=$(mktemp -d); trap 'rm -rf "$tmp"' EXIT
+cc -o "$tmp/DDM" stubs/DDM.c || exit 1
 pass=0 fail=0
 run() { mono "$exe" "$@"; }
 check() { # name expected actual
@@ -28,6 +29,17 @@ check "checkfreespace with no folder" fail "$(run checkfreespace)"
 out=$(run); check "no command" ":0" "$out:$?"
 out=$(run nosuchcommand); check "unknown command" ":0" "$out:$?"
 
+closeddm_case() { # name expected-statuses [path]
+  "$tmp/DDM" & local a=$!
+  "$tmp/DDM" & local b=$!
+  sleep 0.2
+  run closeddm "${@:3}"
+  local p; for p in $a $b; do kill -0 $p 2>/dev/null && kill -HUP $p; done
+  wait $a; local sa=$?; wait $b
+  check "$1" "$2" "$sa $?"
+}
+closeddm_case "closeddm with a path ends each DDM through /uninstallexitddm" "143 143" "$tmp/DDM"
+closeddm_case "closeddm with no path kills each DDM" "137 137"
 
 echo "$pass passed, $fail failed"
 [ "$fail" -eq 0 ]
