@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -244,7 +245,11 @@ namespace InstallerHelper
                     }
                     else
                     {
-                        p.Kill();
+                        // A process that exits, or is already exiting, after it is listed can't be
+                        // killed, and needs no more.
+                        try { p.Kill(); }
+                        catch (InvalidOperationException) { }
+                        catch (Win32Exception) { }
                     }
                 }
             }
@@ -255,7 +260,9 @@ namespace InstallerHelper
             {
                 if (p.ProcessName == "DDM")
                 {
-                    p.Kill();
+                    try { p.Kill(); }
+                    catch (InvalidOperationException) { }
+                    catch (Win32Exception) { }
                 }
             }
         }
