@@ -109,7 +109,7 @@ namespace InstallerHelper
                     // Integer division truncates to whole MB. For example, 209,715,200 bytes is
                     // exactly 200 MB and prints "fail", because the drive needs strictly more than
                     // 200.
-                    long freespaceinmb = Convert.ToInt64(free / 1048576);
+                    long freespaceinmb = free / 1048576;
 
                     if (freespaceinmb > 200)
                     {
