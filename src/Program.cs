@@ -94,8 +94,8 @@ namespace InstallerHelper
                 if (!tmpDirPath.Equals(""))
                 {
                     String strWorkPath = Validator.SecurityPathFilter(tmpDirPath);
-                    FileInfo t = new FileInfo(strWorkPath);
-                    var strRoot = Path.GetPathRoot(t.FullName);
+                    FileInfo workPathInfo = new FileInfo(strWorkPath);
+                    var strRoot = Path.GetPathRoot(workPathInfo.FullName);
                     // The drive is matched by whether the path root contains the drive name,
                     // ignoring case. A drive that isn't ready, or no match at all, leaves free at
                     // 0, which prints "fail".
@@ -230,8 +230,8 @@ namespace InstallerHelper
         {
             var ddm_path = Validator.SecurityPathFilter(ddmpath);
 
-            var process = Process.GetProcessesByName("DDM");
-            foreach (Process p in process)
+            var processes = Process.GetProcessesByName("DDM");
+            foreach (Process p in processes)
             {
                 if (p.ProcessName == "DDM")
                 {
